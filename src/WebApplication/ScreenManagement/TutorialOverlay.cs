@@ -3,9 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using System;
 using System.Linq;
-using MGDesktopGL_sokoban.ScreenManagement;
-using MGDesktopGL_sokoban.GameMonoGame;
-using MGDesktopGL_sokoban.GameEngine;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 
