@@ -58,6 +58,7 @@ namespace Sokoban
         private void ToggleFullScreen()
         {
             _fullscreen = !_fullscreen;
+            WebApplication.Options.FullScreen = _fullscreen;
             if (_fullscreen)
             {
                 Resolution.SetResolutionFullScreen();
