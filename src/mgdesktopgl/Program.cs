@@ -8,9 +8,9 @@ namespace mgdesktopgl
         /// MonoGame desktop windows need a single-threaded apartment on the main thread.
         /// </summary>
         [STAThread]
-        static void Main()
+        static void Main(string[] args)
         {
-            using (var game = new Sokoban.Game1())
+            using (var game = args.Length > 0 && args[0] == "GameOld" ? new Sokoban.GameOld() : (Microsoft.Xna.Framework.Game)new Sokoban.Game1())
             {
                 game.Run();
             }
