@@ -1,13 +1,11 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Sokoban.WebApplication;
 
 namespace Sokoban
 {
   /// <summary>
-  /// Draws rectangle outlines from one pixel of the given colour. The outlines are layout checks,
-  /// so they are drawn in debug mode only.
+  /// Draws rectangle outlines from one pixel of the given colour.
   /// </summary>
   public class PrimitiveLine
   {
@@ -25,9 +23,6 @@ namespace Sokoban
     /// </summary>
     public void DrawRectangle(SpriteBatch spriteBatch, Rectangle rectangle, Color color, int width, float layerDepth = 0)
     {
-      if (!Options.DebugMode)
-        return;
-
       spriteBatch.Draw(_pixel, new Rectangle(rectangle.X, rectangle.Y, rectangle.Width, width), null, color, 0f, Vector2.Zero, SpriteEffects.None, layerDepth);
       spriteBatch.Draw(_pixel, new Rectangle(rectangle.X, rectangle.Bottom - width, rectangle.Width, width), null, color, 0f, Vector2.Zero, SpriteEffects.None, layerDepth);
       spriteBatch.Draw(_pixel, new Rectangle(rectangle.X, rectangle.Y, width, rectangle.Height), null, color, 0f, Vector2.Zero, SpriteEffects.None, layerDepth);
