@@ -69,6 +69,7 @@ namespace Sokoban
       // previous frame.
       if (!prevKeyboard.IsKeyDown(Keys.Space) && Keyboard.GetState().IsKeyDown(Keys.Space)) {
         Resolution.SetNextResolution();
+        _fullscreen = false;
       }
 
       if (!prevKeyboard.IsKeyDown(Keys.Tab) && Keyboard.GetState().IsKeyDown(Keys.Tab)) {

@@ -221,10 +221,10 @@ namespace Sokoban
     {
       _dirtyMatrix = false;
 
-      // Compares the spare pixels on each axis and scales by the tighter side so the whole virtual
-      // screen fits.
-      float scaleY = _device.GraphicsDevice.Viewport.Height - VirtualHeight;
-      if (_device.GraphicsDevice.Viewport.Width - VirtualWidth < scaleY) {
+      // Compares the scale each axis allows and takes the smaller, the tighter side, so the whole
+      // virtual screen fits.
+      float scaleY = (float)_device.GraphicsDevice.Viewport.Height / VirtualHeight;
+      if ((float)_device.GraphicsDevice.Viewport.Width / VirtualWidth < scaleY) {
         Scale = (float)_device.GraphicsDevice.Viewport.Width / VirtualWidth;
       } else {
         Scale = (float)_device.GraphicsDevice.Viewport.Height / VirtualHeight;

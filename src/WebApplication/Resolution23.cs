@@ -28,7 +28,7 @@ namespace Sokoban.WebApplication
         /// </summary>
         public static int Right => (int)((Width / 2f / Scale) + (VirtualWidth / 2f));
         public static int CenterX => (int)(Width / 2f / Scale);
-        public static int CenterY => Height / 2;
+        public static int CenterY => (int)(Height / 2f / Scale);
 
         public static int VirtualWidth { get; private set; }
         public static int VirtualHeight { get; private set; }
@@ -79,9 +79,9 @@ namespace Sokoban.WebApplication
             var horScaling = (float)_graphicsDevice.Viewport.Width;
 
             // The axis with less spare room relative to the virtual size sets the scale. Example:
-            // viewport 800x1000, virtual 600x800 gives 200 < 200 false, so the height ratio 1.25
+            // viewport 800x1000, virtual 600x800 gives 1.33 < 1.25 false, so the height ratio 1.25
             // is used.
-            if (horScaling - VirtualWidth < ((float)_graphicsDevice.Viewport.Height - VirtualHeight))
+            if (horScaling / VirtualWidth < ((float)_graphicsDevice.Viewport.Height / VirtualHeight))
             {
                 Scale = (_graphicsDevice.Viewport.Width) / ((float)VirtualWidth);
             }

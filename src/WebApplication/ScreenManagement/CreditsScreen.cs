@@ -154,7 +154,7 @@ namespace Sokoban.WebApplication.ScreenManagement
 
             PrintText(spriteFont, fontOpacity, graphicName, aaa + new Vector2(-spriteFont.MeasureString(graphicName).X / 2, extend * i++ - spriteFont.MeasureString(graphicName).Y / 2), fontOpacity2, offset, 1f);
 
-            PrintText(spriteFont2, fontOpacity, graphicWeb, aaa + new Vector2(-spriteFont2.MeasureString(graphicWeb).X / 2, extend * i++ - spriteFont2.MeasureString(graphicWeb).Y / 20 - +10f), fontOpacity2, offset, 1f);
+            PrintText(spriteFont2, fontOpacity, graphicWeb, aaa + new Vector2(-spriteFont2.MeasureString(graphicWeb).X / 2, extend * i++ - spriteFont2.MeasureString(graphicWeb).Y / 2), fontOpacity2, offset, 1f);
 
 
             // The version is drawn at 0.8 scale, so its measured size is scaled too, to pin it to

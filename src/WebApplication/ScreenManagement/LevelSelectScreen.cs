@@ -376,7 +376,10 @@ namespace Sokoban.WebApplication.ScreenManagement
 
                         // The level number is parsed from the button's label. Labels must stay
                         // plain integers, or this throws when the button is pressed.
-                        OnLevelButtonClick(int.Parse(button.Text));
+                        if (Visible && Math.Abs(transitionOffset) < MAX_TRANSITION_OFFSET * 0.1f)
+                        {
+                            OnLevelButtonClick(int.Parse(button.Text));
+                        }
                     };
                 }
             }
