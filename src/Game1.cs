@@ -340,7 +340,7 @@ namespace Sokoban
             _ih.UpdateBefore();
             _ih.UpdateAfter();
             // Back button or Escape quits the game immediately from any screen.
-            if (Microsoft.Xna.Framework.Input.GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed || Keyboard.GetState().IsKeyDown(Keys.Escape))
+            if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed || Keyboard.GetState().IsKeyDown(Keys.Escape))
                 Exit();
 
             base.Update(gameTime);

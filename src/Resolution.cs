@@ -27,11 +27,11 @@ namespace Sokoban
     /// </summary>
     public static int ScreenWidth => (int)(Width / Scale);
     public static int ScreenHeight => (int)(Height / Scale);
-    public static float VerticalOffsetScale => (float)ScreenHeight / (float)VirtualHeight;
+    public static float VerticalOffsetScale => (float)ScreenHeight / VirtualHeight;
     public static bool IsFullScreen { get; private set; }
     public static int Width { get; private set; }
     public static int Height { get; private set; }
-    static float VirtualAspectRatio => (float)VirtualWidth / (float)VirtualHeight;
+    static float VirtualAspectRatio => (float)VirtualWidth / VirtualHeight;
 
     public static Matrix TransformationMatrix
     {

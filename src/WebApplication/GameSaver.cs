@@ -33,9 +33,7 @@ namespace Sokoban.WebApplication
             {
                 using (StreamWriter writer = new StreamWriter(fileStream))
                 {
-                    string saveValue = level + "";
-                    writer.WriteLine(saveValue);
-                    writer.Close();
+                    writer.WriteLine(level);
                 }
             }
         }

@@ -261,13 +261,13 @@ namespace Sokoban.WebApplication
 
             foreach (Object keyObject in values)
             {
-                Keys key = ((Keys)keyObject);
+                Keys key = (Keys)keyObject;
 
                 // None is the "nothing pressed" result, so it is never reported as a pressed key.
                 if(key == Keys.None)
                     continue;
 
-                if (state.IsKeyDown((Keys) keyObject))
+                if (state.IsKeyDown(key))
                 {
                     result = key;
                     

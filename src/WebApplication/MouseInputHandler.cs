@@ -40,7 +40,7 @@ namespace Sokoban.WebApplication
             // mouse up
             if (_isLeftMouseButtonDownPrev && !_isLeftMouseButtonDown)
             {
-                _mouseUpPos = mousePos + Vector2.Zero;
+                _mouseUpPos = mousePos;
 
                 var mouseDist = _mouseUpPos - _mouseDownPos;
 
@@ -83,7 +83,7 @@ namespace Sokoban.WebApplication
             {
                 // Recorded only on the press edge. A release with no observed press measures from
                 // the last press position, which starts at the origin.
-                _mouseDownPos = mousePos + Vector2.Zero;
+                _mouseDownPos = mousePos;
             }
         }
     }

@@ -14,7 +14,7 @@ namespace Sokoban.WebApplication
             System.Random rand = new System.Random();
 
             // A random starting phase keeps oscillators created together out of step.
-            _incrementor = (float) (rand.NextDouble() * MathHelper.Pi * 2);
+            _incrementor = (float) (rand.NextDouble() * MathHelper.TwoPi);
         }
 
         public float GetOscillation(float amplitude)

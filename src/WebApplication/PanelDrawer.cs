@@ -37,7 +37,7 @@ namespace Sokoban.WebApplication
             spriteBatch.Draw(backdrop, new Vector2(position.X, position.Y + sq + sq * (panelHeight / sq)), new Rectangle(0, backdrop.Texture.Height - TextureScale, TextureScale, TextureScale), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
             spriteBatch.Draw(backdrop, new Vector2(position.X + sq, position.Y + sq + sq * (panelHeight / sq)), new Rectangle(TextureScale, backdrop.Texture.Height - TextureScale, TextureScale, TextureScale), color, 0f, Vector2.Zero,
                 new Vector2(panelWidth / sq, 1), SpriteEffects.None, 0);
-            spriteBatch.Draw(backdrop, new Vector2(position.X + sq + sq * (panelWidth / sq), position.Y + sq + sq * ((height - sq * 2) / sq)), new Rectangle(backdrop.Texture.Width - TextureScale, backdrop.Texture.Height - TextureScale, TextureScale, TextureScale), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+            spriteBatch.Draw(backdrop, new Vector2(position.X + sq + sq * (panelWidth / sq), position.Y + sq + sq * (panelHeight / sq)), new Rectangle(backdrop.Texture.Width - TextureScale, backdrop.Texture.Height - TextureScale, TextureScale, TextureScale), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
         }
 
         private static void DrawShadowedString(SpriteBatch spriteBatch, SpriteFont font, string value,

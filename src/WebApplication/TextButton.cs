@@ -230,9 +230,7 @@ namespace Sokoban.WebApplication
 
             Color c1 = new Color(229, 229, 229);
             Color c2 = new Color(131, 135, 150);
-            Color defaultColor = _active ? c2 : c1;
-
-            Color fontColor = defaultColor;
+            Color fontColor = _active ? c2 : c1;
 
 
             //font text position

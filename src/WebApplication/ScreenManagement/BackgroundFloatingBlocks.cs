@@ -31,7 +31,7 @@ namespace Sokoban.WebApplication.ScreenManagement
             _objs = new List<FloatingBlockTexture>();
             for (int i = 0; i < _totalObjects; i++)
             {
-                var temp = new FloatingBlockTexture(new Vector2((float)((0) + (_rand.NextDouble() * Resolution.ScreenWidth)), (float)((0) + (_rand.NextDouble() * Resolution.ScreenHeight))), _rand);
+                var temp = new FloatingBlockTexture(new Vector2((float)(_rand.NextDouble() * Resolution.ScreenWidth), (float)(_rand.NextDouble() * Resolution.ScreenHeight)), _rand);
                 if (textureGroup == 2)
                 {
                     temp.LoadContent2(content);

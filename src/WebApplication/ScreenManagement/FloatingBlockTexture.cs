@@ -55,7 +55,7 @@ namespace Sokoban.WebApplication.ScreenManagement
             {
                 if (_rand.Next(0, 2) == 1)
                 {
-                    _pos.X = (float)((0) + (_rand.NextDouble() * Resolution.ScreenWidth));
+                    _pos.X = (float)(_rand.NextDouble() * Resolution.ScreenWidth);
                     // Re-entry goes on the edge the velocity points away from, so the object
                     // drifts back onto the screen.
                     if (_velocity.Y >= 0)
@@ -69,7 +69,7 @@ namespace Sokoban.WebApplication.ScreenManagement
                 }
                 else
                 {
-                    _pos.Y = (float)((0) + (_rand.NextDouble() * Resolution.ScreenHeight));
+                    _pos.Y = (float)(_rand.NextDouble() * Resolution.ScreenHeight);
                     if (_velocity.X >= 0)
                     {
                         _pos.X = 0 - _temp.Width;
@@ -155,10 +155,9 @@ namespace Sokoban.WebApplication.ScreenManagement
             }
             float timeElapsed = (float)gameTime.ElapsedGameTime.TotalSeconds * 60f;
             _rot += _rotSpeed * 2 * _rotDir * timeElapsed;
-            float circle = (float)Math.PI * 2;
             // The angle is kept within one turn; the remainder keeps its sign, so it may be
             // negative.
-            _rot %= circle;
+            _rot %= MathHelper.TwoPi;
         }
 
         public void Draw(SpriteBatch spriteBatch)

@@ -207,7 +207,7 @@ namespace Sokoban.WebApplication.ScreenManagement
         {
             // Alpha rises from 0 at full offset to 1 at rest. All panel parts are scaled by it so
             // they fade in together.
-            Color fontOpacity = Microsoft.Xna.Framework.Color.White * ((MAX_TRANSITION_OFFSET-transitionOffset)/MAX_TRANSITION_OFFSET);
+            Color fontOpacity = Color.White * ((MAX_TRANSITION_OFFSET-transitionOffset)/MAX_TRANSITION_OFFSET);
 
             // Stretches one pixel of the overlay texture across the screen at half the panel's
             // alpha to dim the level behind.

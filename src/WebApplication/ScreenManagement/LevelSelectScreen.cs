@@ -154,7 +154,7 @@ namespace Sokoban.WebApplication.ScreenManagement
 
         private TutorialOverlay _tute;
 
-        public LevelSelectScreen(Microsoft.Xna.Framework.Game game, SpriteBatch spriteBatch) : base(game, spriteBatch)
+        public LevelSelectScreen(Game game, SpriteBatch spriteBatch) : base(game, spriteBatch)
         {
             // The hint text and icons depend on the platform: swipes on mobile, arrow keys
             // elsewhere.
@@ -395,13 +395,13 @@ namespace Sokoban.WebApplication.ScreenManagement
                 _selectedTier++;
                 // The clamp keeps the tier between 0 and the last page index, so extra swipes past
                 // either end do nothing.
-                _selectedTier = (int) MathHelper.Clamp(_selectedTier, 0, allLevelButtons.Count - 1);
+                _selectedTier = MathHelper.Clamp(_selectedTier, 0, allLevelButtons.Count - 1);
             };
             _mih.MoveRightTrigger += () =>
             {
                 if (_tute.LockedShowingTutorialAndOff) return;
                 _selectedTier--;
-                _selectedTier = (int) MathHelper.Clamp(_selectedTier, 0, allLevelButtons.Count - 1);
+                _selectedTier = MathHelper.Clamp(_selectedTier, 0, allLevelButtons.Count - 1);
             };
             
             _tih = new TouchInputHandler((int) _button1.Width);
@@ -409,13 +409,13 @@ namespace Sokoban.WebApplication.ScreenManagement
             {
                 if (_tute.LockedShowingTutorialAndOff) return;
                 _selectedTier++;
-                _selectedTier = (int) MathHelper.Clamp(_selectedTier, 0, allLevelButtons.Count - 1);
+                _selectedTier = MathHelper.Clamp(_selectedTier, 0, allLevelButtons.Count - 1);
             };
             _tih.MoveRightTrigger += () =>
             {
                 if (_tute.LockedShowingTutorialAndOff) return;
                 _selectedTier--;
-                _selectedTier = (int) MathHelper.Clamp(_selectedTier, 0, allLevelButtons.Count - 1);
+                _selectedTier = MathHelper.Clamp(_selectedTier, 0, allLevelButtons.Count - 1);
             };
 
             _ih = new InputHandler();
@@ -423,13 +423,13 @@ namespace Sokoban.WebApplication.ScreenManagement
             {
                 if (_tute.LockedShowingTutorialAndOff) return;
                 _selectedTier--;
-                _selectedTier = (int) MathHelper.Clamp(_selectedTier, 0, allLevelButtons.Count - 1);
+                _selectedTier = MathHelper.Clamp(_selectedTier, 0, allLevelButtons.Count - 1);
             };
             _ih.OnRightPress += () =>
             {
                 if (_tute.LockedShowingTutorialAndOff) return;
                 _selectedTier++;
-                _selectedTier = (int) MathHelper.Clamp(_selectedTier, 0, allLevelButtons.Count - 1);
+                _selectedTier = MathHelper.Clamp(_selectedTier, 0, allLevelButtons.Count - 1);
             };
             _ih.OnEscapePress += () =>
             {
@@ -559,12 +559,12 @@ namespace Sokoban.WebApplication.ScreenManagement
                 // Scaling by elapsed seconds * 60 keeps the speed about the same at other frame
                 // rates. For example, going from 0 to tier 1 (600) moves by 120 on the first frame
                 // at 60 fps, then by 96, and so on.
-                _offsetTransition += ((float)diff * 0.2f) * (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
+                _offsetTransition += (diff * 0.2f) * (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
             }
             if (_offsetTransition > _selectedTier * (_separatorDistance))
             {
                 var diff = Math.Abs(_offsetTransition - (_selectedTier * (_separatorDistance)));
-                _offsetTransition -= ((float)diff * 0.2f) * (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
+                _offsetTransition -= (diff * 0.2f) * (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
             }
             // Keeps the scroll between the first and last page, 0 to (3 - 1) * 600 = 1200. A long
             // frame can make the eased step larger than the remaining distance.

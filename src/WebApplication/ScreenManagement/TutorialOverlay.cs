@@ -66,7 +66,7 @@ namespace Sokoban.WebApplication.ScreenManagement
             LockedShowingTutorial = false;
             _countDownReached = true;
         }
-        public void LoadContent(Microsoft.Xna.Framework.Content.ContentManager content)
+        public void LoadContent(ContentManager content)
         {
             ContentManager2 contentManager2 = new ContentManager2(content);
             ContentManager3 contentManager3 = new ContentManager3(content);
