@@ -65,12 +65,12 @@ namespace Sokoban
             }
             else
             {
-                Resolution.SetResolutionBasedOnHeight(570, false);
+                Resolution.SetResolutionBasedOnHeight(Resolution.VirtualHeight, false);
             }
             // Discrete texture and font scales chosen from the real window height: up to 570 gives
             // 1/1, 1000 and above gives 5/3, anything between gives 3/2. Must run before
             // RecreateScaleMatrix so the matrix uses the new resolution.
-            if (Resolution.Height <= 570)
+            if (Resolution.Height <= Resolution.VirtualHeight)
             {
                 WebApplication.Options.TextureScale2 = 1;
                 WebApplication.Options.FontScale2 = 1;
@@ -101,11 +101,11 @@ namespace Sokoban
             }
             else
             {
-                Resolution.SetResolutionBasedOnHeight(570, false);
+                Resolution.SetResolutionBasedOnHeight(Resolution.VirtualHeight, false);
             }
             // Same height-to-scale mapping as ToggleFullScreen; keep the two in step when changing
             // thresholds.
-            if (Resolution.Height <= 570)
+            if (Resolution.Height <= Resolution.VirtualHeight)
             {
                 WebApplication.Options.TextureScale2 = 1;
                 WebApplication.Options.FontScale2 = 1;

@@ -48,7 +48,7 @@ namespace Sokoban
       if (_fullscreen) {
         Resolution.SetResolutionFullScreen();
       } else {
-        Resolution.SetResolutionBasedOnHeight(570, false);
+        Resolution.SetResolutionBasedOnHeight(Resolution.VirtualHeight, false);
       }
 
 
@@ -76,7 +76,7 @@ namespace Sokoban
         if (!_fullscreen) {
           Resolution.SetResolutionFullScreen();
         } else {
-          Resolution.SetResolutionBasedOnHeight(570, false);
+          Resolution.SetResolutionBasedOnHeight(Resolution.VirtualHeight, false);
         }
 
         // The flag flips after the switch, so it records the mode just applied.

@@ -210,7 +210,7 @@ namespace Sokoban.WebApplication.Level
             // update our tiles
             if (IsTileMoving)
             {
-                var moveRate = Tile.VWidth / 6.0f;
+                var moveRate = Tile.VWidth / Player.MovementInFrames;
                 var UpdateRateScale = (float)gameTime.ElapsedGameTime.TotalSeconds * 60.0f;
                 // Dim is the signed step (+1 or -1) along whichever axis the move changes.
                 var Dim = NewLocation.X != Location.X ? NewLocation.X - Location.X : NewLocation.Y - Location.Y;

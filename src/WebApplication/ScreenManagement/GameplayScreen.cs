@@ -67,7 +67,7 @@ namespace Sokoban.WebApplication.ScreenManagement
 
             _menuButton = new Button(game,
                 new Vector2(space + buttonWidth / 2f, verticalPos + buttonWidth / 2f),
-                "pause", 60);
+                "pause", buttonWidth);
             _menuButton.OnAction += () =>
                                             {
                                                 if (!Visible) return;
