@@ -23,10 +23,10 @@ namespace Sokoban.WebApplication
             string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), developerName);
             if ( ! Directory.Exists(path)) Directory.CreateDirectory(path);
 
-            string path2 = Path.Combine(path, gameName);
-            if ( ! Directory.Exists(path2)) Directory.CreateDirectory(path2);
+            string gamePath = Path.Combine(path, gameName);
+            if ( ! Directory.Exists(gamePath)) Directory.CreateDirectory(gamePath);
 
-            string fullPath = Path.Combine(path2, fileName);
+            string fullPath = Path.Combine(gamePath, fileName);
             
             // File.Create truncates any existing save, so only the latest level is kept.
             using (FileStream fileStream = File.Create(fullPath))
@@ -46,11 +46,11 @@ namespace Sokoban.WebApplication
             if ( ! Directory.Exists(path))
                 Directory.CreateDirectory(path);
 
-            string path2 = Path.Combine(path, gameName);
-            if ( ! Directory.Exists(path2))
-                Directory.CreateDirectory(path2);
+            string gamePath = Path.Combine(path, gameName);
+            if ( ! Directory.Exists(gamePath))
+                Directory.CreateDirectory(gamePath);
 
-            string fullPath = Path.Combine(path2, fileName);
+            string fullPath = Path.Combine(gamePath, fileName);
 
             if (File.Exists(fullPath))
             {
@@ -102,11 +102,11 @@ namespace Sokoban.WebApplication
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
 
-            string path2 = Path.Combine(path, gameName);
-            if (!Directory.Exists(path2))
-                Directory.CreateDirectory(path2);
+            string gamePath = Path.Combine(path, gameName);
+            if (!Directory.Exists(gamePath))
+                Directory.CreateDirectory(gamePath);
 
-            string fullPath = Path.Combine(path2, fileName);
+            string fullPath = Path.Combine(gamePath, fileName);
                 
             if (File.Exists(fullPath))
             {

@@ -14,7 +14,7 @@ namespace Sokoban.WebApplication
             float width, float height, 
             Color color)
         {
-            int TextureScale = sq * Options.TextureScale2;
+            int sourceSize = sq * Options.TextureScale2;
 
             // This is the stretched middle span. Width 100 with sq 16 gives 68, so horizontal
             // edges scale by 68 / 16 = 4.25. A width below 2 × sq gives a negative scale.
@@ -22,22 +22,22 @@ namespace Sokoban.WebApplication
             float panelHeight = height - sq * 2;
             
             // corners, edges and centre
-            spriteBatch.Draw(backdrop, new Vector2(position.X, position.Y), new Rectangle(0, 0, TextureScale, TextureScale), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+            spriteBatch.Draw(backdrop, new Vector2(position.X, position.Y), new Rectangle(0, 0, sourceSize, sourceSize), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
             // Top and bottom edges stretch only horizontally and left and right edges only
             // vertically. The centre stretches both ways, and corners stay at scale 1.
             spriteBatch.Draw(backdrop, new Vector2(position.X + sq, position.Y),
-                new Rectangle(TextureScale, 0, TextureScale, TextureScale), color, 0f, Vector2.Zero, new Vector2(panelWidth / sq, 1),
+                new Rectangle(sourceSize, 0, sourceSize, sourceSize), color, 0f, Vector2.Zero, new Vector2(panelWidth / sq, 1),
                 SpriteEffects.None, 0);
             // sq + sq × (panelWidth / sq) equals width − sq, where the right column starts; with
             // width 100 and sq 16 that is 84.
-            spriteBatch.Draw(backdrop, new Vector2(position.X + sq + sq * (panelWidth / sq), position.Y), new Rectangle(backdrop.Texture.Width - TextureScale, 0, TextureScale, TextureScale), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
-            spriteBatch.Draw(backdrop, new Vector2(position.X, position.Y + sq), new Rectangle(0, TextureScale, TextureScale, TextureScale), color, 0f, Vector2.Zero, new Vector2(1, panelHeight / sq), SpriteEffects.None, 0);
-            spriteBatch.Draw(backdrop, new Vector2(position.X + sq, position.Y + sq), new Rectangle(TextureScale, TextureScale, TextureScale, TextureScale), color, 0f, Vector2.Zero, new Vector2(panelWidth / sq, panelHeight / sq), SpriteEffects.None, 0);
-            spriteBatch.Draw(backdrop, new Vector2(position.X + sq + sq * (panelWidth / sq), position.Y + sq), new Rectangle(backdrop.Texture.Width - TextureScale, TextureScale, TextureScale, TextureScale), color, 0f, Vector2.Zero, new Vector2(1, panelHeight / sq), SpriteEffects.None, 0);
-            spriteBatch.Draw(backdrop, new Vector2(position.X, position.Y + sq + sq * (panelHeight / sq)), new Rectangle(0, backdrop.Texture.Height - TextureScale, TextureScale, TextureScale), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
-            spriteBatch.Draw(backdrop, new Vector2(position.X + sq, position.Y + sq + sq * (panelHeight / sq)), new Rectangle(TextureScale, backdrop.Texture.Height - TextureScale, TextureScale, TextureScale), color, 0f, Vector2.Zero,
+            spriteBatch.Draw(backdrop, new Vector2(position.X + sq + sq * (panelWidth / sq), position.Y), new Rectangle(backdrop.Texture.Width - sourceSize, 0, sourceSize, sourceSize), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+            spriteBatch.Draw(backdrop, new Vector2(position.X, position.Y + sq), new Rectangle(0, sourceSize, sourceSize, sourceSize), color, 0f, Vector2.Zero, new Vector2(1, panelHeight / sq), SpriteEffects.None, 0);
+            spriteBatch.Draw(backdrop, new Vector2(position.X + sq, position.Y + sq), new Rectangle(sourceSize, sourceSize, sourceSize, sourceSize), color, 0f, Vector2.Zero, new Vector2(panelWidth / sq, panelHeight / sq), SpriteEffects.None, 0);
+            spriteBatch.Draw(backdrop, new Vector2(position.X + sq + sq * (panelWidth / sq), position.Y + sq), new Rectangle(backdrop.Texture.Width - sourceSize, sourceSize, sourceSize, sourceSize), color, 0f, Vector2.Zero, new Vector2(1, panelHeight / sq), SpriteEffects.None, 0);
+            spriteBatch.Draw(backdrop, new Vector2(position.X, position.Y + sq + sq * (panelHeight / sq)), new Rectangle(0, backdrop.Texture.Height - sourceSize, sourceSize, sourceSize), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+            spriteBatch.Draw(backdrop, new Vector2(position.X + sq, position.Y + sq + sq * (panelHeight / sq)), new Rectangle(sourceSize, backdrop.Texture.Height - sourceSize, sourceSize, sourceSize), color, 0f, Vector2.Zero,
                 new Vector2(panelWidth / sq, 1), SpriteEffects.None, 0);
-            spriteBatch.Draw(backdrop, new Vector2(position.X + sq + sq * (panelWidth / sq), position.Y + sq + sq * (panelHeight / sq)), new Rectangle(backdrop.Texture.Width - TextureScale, backdrop.Texture.Height - TextureScale, TextureScale, TextureScale), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+            spriteBatch.Draw(backdrop, new Vector2(position.X + sq + sq * (panelWidth / sq), position.Y + sq + sq * (panelHeight / sq)), new Rectangle(backdrop.Texture.Width - sourceSize, backdrop.Texture.Height - sourceSize, sourceSize, sourceSize), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
         }
 
         private static void DrawShadowedString(SpriteBatch spriteBatch, SpriteFont font, string value,

@@ -76,12 +76,12 @@ namespace Sokoban.WebApplication
         {
             _dirtyMatrix = false;
 
-            var horScaling = (float)_graphicsDevice.Viewport.Width;
+            var viewportWidth = (float)_graphicsDevice.Viewport.Width;
 
             // The axis with less spare room relative to the virtual size sets the scale. Example:
             // viewport 800x1000, virtual 600x800 gives 1.33 < 1.25 false, so the height ratio 1.25
             // is used.
-            if (horScaling / VirtualWidth < ((float)_graphicsDevice.Viewport.Height / VirtualHeight))
+            if (viewportWidth / VirtualWidth < ((float)_graphicsDevice.Viewport.Height / VirtualHeight))
             {
                 Scale = (_graphicsDevice.Viewport.Width) / ((float)VirtualWidth);
             }

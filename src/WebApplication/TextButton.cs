@@ -225,8 +225,8 @@ namespace Sokoban.WebApplication
                 panelHeight = _width;
             }
 
-            int v = 10;
-            PanelDrawer.DrawPanel(spriteBatch, v, texture, intersectPos, _width, panelHeight, color);
+            int corner = 10;
+            PanelDrawer.DrawPanel(spriteBatch, corner, texture, intersectPos, _width, panelHeight, color);
 
             Color c1 = new Color(229, 229, 229);
             Color c2 = new Color(131, 135, 150);

@@ -17,12 +17,12 @@ namespace Sokoban.WebApplication
         public event InputEvent MoveUpTrigger = () => { };
         public event InputEvent MoveDownTrigger = () => { };
 
-        bool _isLeftMouseButtonDownPrev = false;
-        bool _isLeftMouseButtonDown = false;
+        bool _isTouchDownPrev = false;
+        bool _isTouchDown = false;
         readonly int _tolerance;
 
-        private Vector2 _mouseDownPos;
-        private Vector2 _mouseUpPos;
+        private Vector2 _touchDownPos;
+        private Vector2 _touchUpPos;
 
         public TouchInputHandler(int tolerance = 30)
         {
@@ -47,17 +47,17 @@ namespace Sokoban.WebApplication
                 return;
             }
 
-            _isLeftMouseButtonDownPrev = _isLeftMouseButtonDown;
+            _isTouchDownPrev = _isTouchDown;
 
             Vector2 newPosition = new Vector2(touch.Position.X, touch.Position.Y) / Resolution.Scale;
 
-            _isLeftMouseButtonDown = touch.State == TouchLocationState.Pressed;
+            _isTouchDown = touch.State == TouchLocationState.Pressed;
 
-            if (_isLeftMouseButtonDownPrev && !_isLeftMouseButtonDown)
+            if (_isTouchDownPrev && !_isTouchDown)
             {
-                _mouseUpPos = newPosition;
-                float movementX = _mouseUpPos.X - _mouseDownPos.X;
-                float movementY = _mouseUpPos.Y - _mouseDownPos.Y;
+                _touchUpPos = newPosition;
+                float movementX = _touchUpPos.X - _touchDownPos.X;
+                float movementY = _touchUpPos.Y - _touchDownPos.Y;
 
                 // The larger axis wins; an exact diagonal counts as vertical.
                 if (Math.Abs(movementX) > Math.Abs(movementY))
@@ -92,9 +92,9 @@ namespace Sokoban.WebApplication
 
             // Recorded after the release check, so a press and a release in one frame cannot both
             // act.
-            if (!_isLeftMouseButtonDownPrev && _isLeftMouseButtonDown)
+            if (!_isTouchDownPrev && _isTouchDown)
             {
-                _mouseDownPos = newPosition;
+                _touchDownPos = newPosition;
             }
         }
     }

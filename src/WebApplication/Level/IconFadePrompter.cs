@@ -7,16 +7,16 @@ namespace Sokoban.WebApplication.Level
 {
     public class IconFadePrompter
     {
-        private readonly string _fastforward;
+        private readonly string _iconName;
 
-        public IconFadePrompter(string fastforward)
+        public IconFadePrompter(string iconName)
         {
-            _fastforward = fastforward;
+            _iconName = iconName;
         }
         private Texture2D2 _texture;
         public void LoadContent(ContentManager content){
             ContentManager2 cm = new ContentManager2(content);
-            _texture   = cm.Load<Texture2D>("Assets/icons/"+_fastforward);
+            _texture   = cm.Load<Texture2D>("Assets/icons/"+_iconName);
         }
 
         private const float MaxTransitionOffset = 90f;

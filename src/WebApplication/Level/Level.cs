@@ -186,12 +186,12 @@ namespace Sokoban.WebApplication.Level
             // Draw the level number.
             var backColor = new Color(219, 219, 219);
             var foreColor = new Color(64, 64, 64);
-            var timeString = "LEVEL " + LevelNumber.ToString();
+            var levelText = "LEVEL " + LevelNumber.ToString();
             int y0 = 15;
             var TopOfHUD = Resolution.VirtualHeight / 2f*Resolution.VerticalOffsetScale - (285-y0);
-            var position = new Vector2(205f - spriteFont.MeasureString(timeString).X / 2.0f, spriteFont.MeasureString(timeString).Y / 2.0f + TopOfHUD-12);
-            spriteBatch.DrawString(spriteFont, timeString, position+new Vector2(2,2), foreColor, 0.0f, new Vector2(0f, 0f), 1.0f, SpriteEffects.None, 0.0f);
-            spriteBatch.DrawString(spriteFont, timeString, position, backColor, 0.0f, new Vector2(0f, 0f), 1.0f, SpriteEffects.None, 0.0f);
+            var position = new Vector2(205f - spriteFont.MeasureString(levelText).X / 2.0f, spriteFont.MeasureString(levelText).Y / 2.0f + TopOfHUD-12);
+            spriteBatch.DrawString(spriteFont, levelText, position+new Vector2(2,2), foreColor, 0.0f, new Vector2(0f, 0f), 1.0f, SpriteEffects.None, 0.0f);
+            spriteBatch.DrawString(spriteFont, levelText, position, backColor, 0.0f, new Vector2(0f, 0f), 1.0f, SpriteEffects.None, 0.0f);
         }
 
         private bool _levelComplete;

@@ -34,7 +34,7 @@ namespace Sokoban.WebApplication.Level
         /// Solution steps still to replay, oldest first; while it holds anything, manual input is
         /// ignored.
         /// </summary>
-        private readonly Queue<PlayerMove> _futureMoveStack = new Queue<PlayerMove>();
+        private readonly Queue<PlayerMove> _futureMoveQueue = new Queue<PlayerMove>();
 
         private AnimationPlayer _sprite;
 
@@ -127,7 +127,7 @@ namespace Sokoban.WebApplication.Level
             if (_solveGame && !_undoGame)
             {
                 RedoMove();
-                if (_futureMoveStack.Count == 0)
+                if (_futureMoveQueue.Count == 0)
                 {
                     _solveGame = false;
                 }
@@ -154,7 +154,7 @@ namespace Sokoban.WebApplication.Level
                             // Each solution character is a digit mapped to PlayerMove by value,
                             // e.g. '3' - '0' = 3 = Left; other characters fall into the default
                             // case of RedoMove and are dropped.
-                            _futureMoveStack.Enqueue((PlayerMove)(move - '0'));
+                            _futureMoveQueue.Enqueue((PlayerMove)(move - '0'));
                         }
                     }
                 }
@@ -217,12 +217,12 @@ namespace Sokoban.WebApplication.Level
                 return;
             }
 
-            if (_futureMoveStack.Count == 0)
+            if (_futureMoveQueue.Count == 0)
             {
                 return;
             }
 
-            var move = _futureMoveStack.Dequeue();
+            var move = _futureMoveQueue.Dequeue();
             switch (move)
             {
                 case PlayerMove.Up:
@@ -337,7 +337,7 @@ namespace Sokoban.WebApplication.Level
         {
             // Manual input is blocked during a rewind or while replay steps remain, so it cannot
             // interleave with the automatic steps.
-            if (_undoGame || _futureMoveStack.Count > 0)
+            if (_undoGame || _futureMoveQueue.Count > 0)
             {
                 return;
             }
@@ -347,7 +347,7 @@ namespace Sokoban.WebApplication.Level
 
         private void MoveRightTrigger()
         {
-            if (_undoGame || _futureMoveStack.Count > 0)
+            if (_undoGame || _futureMoveQueue.Count > 0)
             {
                 return;
             }
@@ -357,7 +357,7 @@ namespace Sokoban.WebApplication.Level
 
         private void MoveUpTrigger()
         {
-            if (_undoGame || _futureMoveStack.Count > 0)
+            if (_undoGame || _futureMoveQueue.Count > 0)
             {
                 return;
             }
@@ -367,7 +367,7 @@ namespace Sokoban.WebApplication.Level
 
         private void MoveDownTrigger()
         {
-            if (_undoGame || _futureMoveStack.Count > 0)
+            if (_undoGame || _futureMoveQueue.Count > 0)
             {
                 return;
             }

@@ -31,17 +31,17 @@ namespace Sokoban.WebApplication.ScreenManagement
             _objs = new List<FloatingBlockTexture>();
             for (int i = 0; i < _totalObjects; i++)
             {
-                var temp = new FloatingBlockTexture(new Vector2((float)(_rand.NextDouble() * Resolution.ScreenWidth), (float)(_rand.NextDouble() * Resolution.ScreenHeight)), _rand);
+                var floatingBlock = new FloatingBlockTexture(new Vector2((float)(_rand.NextDouble() * Resolution.ScreenWidth), (float)(_rand.NextDouble() * Resolution.ScreenHeight)), _rand);
                 if (textureGroup == 2)
                 {
-                    temp.LoadContent2(content);
+                    floatingBlock.LoadContent2(content);
                 }
                 else
                 {
-                    temp.LoadContent(content);
+                    floatingBlock.LoadContent(content);
                 }
 
-                _objs.Add(temp);
+                _objs.Add(floatingBlock);
             }
         }
 

@@ -126,7 +126,7 @@ namespace Sokoban.WebApplication.ScreenManagement
             float baseVertical = Resolution.VirtualHeight / 2f * Resolution.VerticalOffsetScale - 175;
 
             Color fontOpacity = new Color(229, 229, 229);
-            Vector2 aaa = new Vector2(Resolution.VirtualWidth / 2f, baseVertical);
+            Vector2 lineCenter = new Vector2(Resolution.VirtualWidth / 2f, baseVertical);
             Color fontOpacity2 = new Color(131, 135, 150);
 
             float offset = 1.5f;
@@ -141,20 +141,20 @@ namespace Sokoban.WebApplication.ScreenManagement
 
             // Each line is centred horizontally by subtracting half its measured width, and
             // vertically around its slot by half its height.
-            PrintText(spriteFont2, fontOpacity, dev, aaa + new Vector2(-spriteFont2.MeasureString(dev).X / 2, extend * i++ - spriteFont2.MeasureString(dev).Y / 2), fontOpacity2, offset, 1f);
+            PrintText(spriteFont2, fontOpacity, dev, lineCenter + new Vector2(-spriteFont2.MeasureString(dev).X / 2, extend * i++ - spriteFont2.MeasureString(dev).Y / 2), fontOpacity2, offset, 1f);
 
-            PrintText(spriteFont, fontOpacity, devName, aaa + new Vector2(-spriteFont.MeasureString(devName).X / 2, extend * i++ - spriteFont.MeasureString(devName).Y / 2), fontOpacity2, offset, 1f);
+            PrintText(spriteFont, fontOpacity, devName, lineCenter + new Vector2(-spriteFont.MeasureString(devName).X / 2, extend * i++ - spriteFont.MeasureString(devName).Y / 2), fontOpacity2, offset, 1f);
 
-            PrintText(spriteFont2, fontOpacity, devWeb, aaa + new Vector2(-spriteFont2.MeasureString(devWeb).X / 2, extend * i++ - spriteFont2.MeasureString(devWeb).Y / 2), fontOpacity2, offset, 1f);
+            PrintText(spriteFont2, fontOpacity, devWeb, lineCenter + new Vector2(-spriteFont2.MeasureString(devWeb).X / 2, extend * i++ - spriteFont2.MeasureString(devWeb).Y / 2), fontOpacity2, offset, 1f);
 
             // Adds a 30-unit gap between the developer group and the graphics group. i keeps
             // counting across the gap.
-            aaa += new Vector2(0, 30);
-            PrintText(spriteFont2, fontOpacity, graphic, aaa + new Vector2(-spriteFont2.MeasureString(graphic).X / 2, extend * i++ - spriteFont2.MeasureString(graphic).Y / 2), fontOpacity2, offset, 1f);
+            lineCenter += new Vector2(0, 30);
+            PrintText(spriteFont2, fontOpacity, graphic, lineCenter + new Vector2(-spriteFont2.MeasureString(graphic).X / 2, extend * i++ - spriteFont2.MeasureString(graphic).Y / 2), fontOpacity2, offset, 1f);
 
-            PrintText(spriteFont, fontOpacity, graphicName, aaa + new Vector2(-spriteFont.MeasureString(graphicName).X / 2, extend * i++ - spriteFont.MeasureString(graphicName).Y / 2), fontOpacity2, offset, 1f);
+            PrintText(spriteFont, fontOpacity, graphicName, lineCenter + new Vector2(-spriteFont.MeasureString(graphicName).X / 2, extend * i++ - spriteFont.MeasureString(graphicName).Y / 2), fontOpacity2, offset, 1f);
 
-            PrintText(spriteFont2, fontOpacity, graphicWeb, aaa + new Vector2(-spriteFont2.MeasureString(graphicWeb).X / 2, extend * i++ - spriteFont2.MeasureString(graphicWeb).Y / 2), fontOpacity2, offset, 1f);
+            PrintText(spriteFont2, fontOpacity, graphicWeb, lineCenter + new Vector2(-spriteFont2.MeasureString(graphicWeb).X / 2, extend * i++ - spriteFont2.MeasureString(graphicWeb).Y / 2), fontOpacity2, offset, 1f);
 
 
             // The version is drawn at 0.8 scale, so its measured size is scaled too, to pin it to

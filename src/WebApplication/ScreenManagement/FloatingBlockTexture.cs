@@ -13,7 +13,7 @@ namespace Sokoban.WebApplication.ScreenManagement
     {
         Vector2 _pos;
         Vector2 _velocity;
-        Texture2D2 _temp;
+        Texture2D2 _texture;
         private float _scale = 1f;
         float _rot;
         float _rotSpeed;
@@ -51,7 +51,7 @@ namespace Sokoban.WebApplication.ScreenManagement
         private void RandomizePosition()
         {
             // Only repositions when outside the margin of one texture size beyond the screen.
-            if (_pos.Y >= Resolution.ScreenHeight + _temp.Height || _pos.Y <= 0 - _temp.Height || _pos.X <= 0 - _temp.Width || _pos.X >= Resolution.ScreenWidth + _temp.Width)
+            if (_pos.Y >= Resolution.ScreenHeight + _texture.Height || _pos.Y <= 0 - _texture.Height || _pos.X <= 0 - _texture.Width || _pos.X >= Resolution.ScreenWidth + _texture.Width)
             {
                 if (_rand.Next(0, 2) == 1)
                 {
@@ -60,11 +60,11 @@ namespace Sokoban.WebApplication.ScreenManagement
                     // drifts back onto the screen.
                     if (_velocity.Y >= 0)
                     {
-                        _pos.Y = 0 - _temp.Height;
+                        _pos.Y = 0 - _texture.Height;
                     }
                     else
                     {
-                        _pos.Y = Resolution.ScreenHeight + _temp.Height;
+                        _pos.Y = Resolution.ScreenHeight + _texture.Height;
                     }
                 }
                 else
@@ -72,11 +72,11 @@ namespace Sokoban.WebApplication.ScreenManagement
                     _pos.Y = (float)(_rand.NextDouble() * Resolution.ScreenHeight);
                     if (_velocity.X >= 0)
                     {
-                        _pos.X = 0 - _temp.Width;
+                        _pos.X = 0 - _texture.Width;
                     }
                     else
                     {
-                        _pos.X = Resolution.ScreenWidth + _temp.Width;
+                        _pos.X = Resolution.ScreenWidth + _texture.Width;
                     }
                 }
 
@@ -92,27 +92,27 @@ namespace Sokoban.WebApplication.ScreenManagement
             int rand = _rand.Next(0, 6);
             if (rand == 0)
             {
-                _temp = tempContentManager.Load<Texture2D>("Assets/sokoban/Blocks/block_01");
+                _texture = tempContentManager.Load<Texture2D>("Assets/sokoban/Blocks/block_01");
             }
             else if (rand == 1)
             {
-                _temp = tempContentManager.Load<Texture2D>("Assets/sokoban/Blocks/block_02");
+                _texture = tempContentManager.Load<Texture2D>("Assets/sokoban/Blocks/block_02");
             }
             else if (rand == 2)
             {
-                _temp = tempContentManager.Load<Texture2D>("Assets/sokoban/Blocks/block_03");
+                _texture = tempContentManager.Load<Texture2D>("Assets/sokoban/Blocks/block_03");
             }
             else if (rand == 3)
             {
-                _temp = tempContentManager.Load<Texture2D>("Assets/sokoban/Crates/crate_04");
+                _texture = tempContentManager.Load<Texture2D>("Assets/sokoban/Crates/crate_04");
             }
             else if (rand == 4)
             {
-                _temp = tempContentManager.Load<Texture2D>("Assets/sokoban/Crates/crate_05");
+                _texture = tempContentManager.Load<Texture2D>("Assets/sokoban/Crates/crate_05");
             }
             else
             {
-                _temp = tempContentManager.Load<Texture2D>("Assets/sokoban/Crates/crate_02");
+                _texture = tempContentManager.Load<Texture2D>("Assets/sokoban/Crates/crate_02");
             }
 
         }
@@ -123,23 +123,23 @@ namespace Sokoban.WebApplication.ScreenManagement
             int rand = _rand.Next(0, 5);
             if (rand == 0)
             {
-                _temp = tempContentManager.Load<Texture2D>("Assets/flat_medal1");
+                _texture = tempContentManager.Load<Texture2D>("Assets/flat_medal1");
             }
             else if (rand == 1)
             {
-                _temp = tempContentManager.Load<Texture2D>("Assets/flat_medal3");
+                _texture = tempContentManager.Load<Texture2D>("Assets/flat_medal3");
             }
             else if (rand == 2)
             {
-                _temp = tempContentManager.Load<Texture2D>("Assets/flat_medal4");
+                _texture = tempContentManager.Load<Texture2D>("Assets/flat_medal4");
             }
             else if (rand == 3)
             {
-                _temp = tempContentManager.Load<Texture2D>("Assets/flat_medal6");
+                _texture = tempContentManager.Load<Texture2D>("Assets/flat_medal6");
             }
             else
             {
-                _temp = tempContentManager.Load<Texture2D>("Assets/flat_medal8");
+                _texture = tempContentManager.Load<Texture2D>("Assets/flat_medal8");
             }
 
         }
@@ -149,7 +149,7 @@ namespace Sokoban.WebApplication.ScreenManagement
             _pos.X += _velocity.X * (float)gameTime.ElapsedGameTime.TotalSeconds * 60f;
             _pos.Y += _velocity.Y * (float)gameTime.ElapsedGameTime.TotalSeconds * 60f;
 
-            if (_pos.Y >= Resolution.ScreenHeight + _temp.Height || _pos.Y <= 0 - _temp.Height || _pos.X <= 0 - _temp.Width || _pos.X >= Resolution.ScreenWidth + _temp.Width)
+            if (_pos.Y >= Resolution.ScreenHeight + _texture.Height || _pos.Y <= 0 - _texture.Height || _pos.X <= 0 - _texture.Width || _pos.X >= Resolution.ScreenWidth + _texture.Width)
             {
                 RandomizeMovementAndPosition();
             }
@@ -163,7 +163,7 @@ namespace Sokoban.WebApplication.ScreenManagement
         public void Draw(SpriteBatch spriteBatch)
         {
             // Drawn around the texture center, so the spin is in place.
-            Extension.Draw(spriteBatch, _temp, _pos, null, Color.White, _rot, new Vector2(_temp.Texture.Width / 2f, _temp.Texture.Height / 2f), _scale, SpriteEffects.None, 0f);
+            Extension.Draw(spriteBatch, _texture, _pos, null, Color.White, _rot, new Vector2(_texture.Texture.Width / 2f, _texture.Texture.Height / 2f), _scale, SpriteEffects.None, 0f);
         }
     }
 }

@@ -215,10 +215,10 @@ namespace Sokoban.WebApplication.ScreenManagement
 
             int borderPadding = 10;
 
-            float PanelHeight = 200;
+            float innerWidth = 200;
             
             float innerHeight = 45;
-            float width = PanelHeight+30;
+            float width = innerWidth+30;
             
             string levelText = "LEVEL " + CompleteLevel;
             
@@ -234,8 +234,8 @@ namespace Sokoban.WebApplication.ScreenManagement
                 new Vector2(Resolution.VirtualWidth / 2f - width / 2, _verticalPos - panelFullHeight / 2 + transitionOffset * 0.5f),
                 width, panelFullHeight, fontOpacity);
             PanelDrawer.DrawPanel(spriteBatch, borderPadding, _backdrop2,
-                new Vector2(Resolution.VirtualWidth / 2f - PanelHeight / 2, _verticalPos - innerHeight / 2 + transitionOffset * 0.5f + innerPanelYOffset),
-                PanelHeight, innerHeight,  fontOpacity);
+                new Vector2(Resolution.VirtualWidth / 2f - innerWidth / 2, _verticalPos - innerHeight / 2 + transitionOffset * 0.5f + innerPanelYOffset),
+                innerWidth, innerHeight,  fontOpacity);
 
             // Draw buttons
             _continueButton.VerticalOffsetTransition = transitionOffset * 0.5f;
@@ -253,12 +253,12 @@ namespace Sokoban.WebApplication.ScreenManagement
             spriteBatch.DrawString(spriteFont, levelText, pos, mesColor, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 0);
             spriteBatch.Draw(_checkmark, pos + new Vector2(110, -8), null, fontOpacity*0.4f, 0, Vector2.Zero, 0.8f, SpriteEffects.None, 0);
 
-            // i = -7 moves "COMPLETE" 7 units below the panel's top edge, because it is
+            // textYOffset = -7 moves "COMPLETE" 7 units below the panel's top edge, because it is
             // subtracted.
-            int i = -7;
+            int textYOffset = -7;
             Color mesColor2 = new Color(228, 215, 186) * ((MAX_TRANSITION_OFFSET-transitionOffset)/MAX_TRANSITION_OFFSET);
             string levelComp = "COMPLETE";
-            spriteBatch.DrawString(spriteFont, levelComp, new Vector2(Resolution.VirtualWidth / 2f - spriteFont.MeasureString(levelComp).X/2, _verticalPos - panelFullHeight / 2 - i + transitionOffset * 0.5f), mesColor2, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 0);
+            spriteBatch.DrawString(spriteFont, levelComp, new Vector2(Resolution.VirtualWidth / 2f - spriteFont.MeasureString(levelComp).X/2, _verticalPos - panelFullHeight / 2 - textYOffset + transitionOffset * 0.5f), mesColor2, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 0);
 
             base.Draw(gameTime);
         }

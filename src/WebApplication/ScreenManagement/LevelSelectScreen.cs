@@ -669,11 +669,11 @@ namespace Sokoban.WebApplication.ScreenManagement
                 iter2++;
             }
 
-            var payneColour = new Color(228, 215, 186) * (diff / MAX_TRANSITION_OFFSET);
-            var payneOffset = -7;
-            // payneOffset is subtracted, so the title is drawn 7 px below the panel's top edge. It
+            var titleColour = new Color(228, 215, 186) * (diff / MAX_TRANSITION_OFFSET);
+            var titleOffset = -7;
+            // titleOffset is subtracted, so the title is drawn 7 px below the panel's top edge. It
             // fades with the same factor as the panels.
-            spriteBatch.DrawString(spriteFont, title, new Vector2(Resolution.VirtualWidth / 2f - spriteFont.MeasureString(title).X / 2f, _verticalPos - (panelHeight / 2f) - payneOffset + transitionOffset * 0.5f), payneColour, 0f, new Vector2(0f, 0f), 1f, SpriteEffects.None, 0f);
+            spriteBatch.DrawString(spriteFont, title, new Vector2(Resolution.VirtualWidth / 2f - spriteFont.MeasureString(title).X / 2f, _verticalPos - (panelHeight / 2f) - titleOffset + transitionOffset * 0.5f), titleColour, 0f, new Vector2(0f, 0f), 1f, SpriteEffects.None, 0f);
 
             // The tutorial is drawn last so it covers everything else on the screen.
             _tute.Draw(spriteBatch);

@@ -284,13 +284,13 @@ namespace Sokoban.WebApplication.ScreenManagement
              _verticalPos - height / 2.0f - textYOffset + transitionOffset * 0.5f
             ), fontOpacity, 0f, new Vector2(0,0), 1f, SpriteEffects.None, 0f);
 
-            DrawText2(spriteBatch);
+            DrawSolveTokens(spriteBatch);
          base.Draw(gameTime);
       }
       /// <summary>
       /// The token counter is drawn beside the solve button, fading with the solve button's timer.
       /// </summary>
-      private void DrawText2(SpriteBatch spriteBatch)
+      private void DrawSolveTokens(SpriteBatch spriteBatch)
       {
             Color fontOpacity = new Color(219, 219, 219) * ((MAX_TRANSITION_OFFSET - transitionOffset2) / MAX_TRANSITION_OFFSET);
             Color fontOpacity2 = new Color(64, 64, 64) * ((MAX_TRANSITION_OFFSET - transitionOffset2) / MAX_TRANSITION_OFFSET);
